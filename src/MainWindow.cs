@@ -256,7 +256,7 @@ namespace Fatture
                     // The first row read is the header row. It goes into t at index 0 like any
                     // other row, but it is never offered in the combo box. This keeps combo
                     // positions exactly one below data positions.
-                    if (!first)
+                    if (!first && iNumeroFattura >= 0)
                     {
                         cbFattura.Items.Add(d.vet[iNumeroFattura]);
                     }
