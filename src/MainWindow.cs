@@ -430,6 +430,9 @@ namespace Fatture
             // selected position is shifted by one: combo item 0 maps to data[1], which is sheet
             // row 2. A cleared selection gives -1 + 1 = 0, which points at the header row.
             indiceNumeroFattura = cbFattura.SelectedIndex + 1;
+            m_FileFatturaPdf = null;
+            m_Email = null;
+            m_RagioneSocialeFornitore = null;
             if (indiceNumeroFattura < 0 || indiceNumeroFattura >= data.Count)
             {
                 return;
@@ -445,7 +448,7 @@ namespace Fatture
                 return;
             }
             // The PDF path is built only when both columns exist in this row, so a missing header
-            // leaves the previous value in place.
+            // leaves it empty.
             if (iRagioneSocialeFornitore >= 0 && iNumeroFattura >= 0 &&
                 iRagioneSocialeFornitore < data[indiceNumeroFattura].vet.Count &&
                 iNumeroFattura < data[indiceNumeroFattura].vet.Count)
