@@ -290,6 +290,11 @@ namespace Fatture
             {
                 return;
             }
+            // Without the supplier or number column the file name cannot be built.
+            if (iRagioneSocialeFornitore < 0 || iNumeroFattura < 0)
+            {
+                return;
+            }
             // crea anno fatturazione
             if (!File.Exists(m_dir + "FATTURE " + anno + "\\"))
             {
@@ -361,6 +366,11 @@ namespace Fatture
                 anno = d.Year.ToString();
             }
             catch (Exception ex)
+            {
+                return;
+            }
+            // Without the supplier or number column the file name cannot be built.
+            if (iRagioneSocialeFornitore < 0 || iNumeroFattura < 0)
             {
                 return;
             }
