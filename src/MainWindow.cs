@@ -182,6 +182,10 @@ namespace Fatture
             int lastRow = 0;
             bool first = true;
             campi.vet = new List<string>();
+            iData = -1;
+            iNumeroFattura = -1;
+            iRagioneSocialeFornitore = -1;
+            iEmail = -1;
             int colonnaScorri;
             // Headers are read from row 1, left to right, for at most 500 columns, stopping at the
             // first empty header. The indexes stored here are zero-based, so the header in column
