@@ -413,9 +413,11 @@ namespace Fatture
             object newFileName = m_filenewpdf;
             object fileFormat = Word.WdSaveFormat.wdFormatPDF;
             aDoc.SaveAs(ref newFileName, ref fileFormat, ref missing, ref missing);
-            // The document is closed without saving and Word is quit, so that no hidden Word
+            // Both documents are closed without saving and Word is quit, so that no hidden Word
             // process is left running after the export.
             aDoc.Close(ref oHidden, ref oMissing, ref oMissing);
+            oDoc.Close(ref oHidden, ref oMissing, ref oMissing);
+            Marshal.ReleaseComObject(oDoc);
             oWord.Quit(ref oHidden, ref oMissing, ref oMissing);
             Process.Start(m_filenewpdf);
         }
