@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Windows;
 using Microsoft.Win32;
 using System.Windows.Input;
@@ -348,7 +349,7 @@ namespace Fatture
                 string tag = "<<" + campi.vet[j] + ">>";
                 if (!string.IsNullOrEmpty(data[indiceNumeroFattura].vet[j]))
                 {
-                    text = text.Replace(tag, data[indiceNumeroFattura].vet[j]);
+                    text = text.Replace(tag, EscapeRtf(data[indiceNumeroFattura].vet[j]));
                 }
                 else
                 {
@@ -359,6 +360,31 @@ namespace Fatture
             write.Write(text);
             write.Close();
             Process.Start(m_filenewRTF);
+        }
+
+        /// <summary>
+        /// Backslashes and braces are escaped, and characters outside ASCII become \uN? codes, so
+        /// a cell value reads in the invoice as it does in the sheet.
+        /// </summary>
+        private static string EscapeRtf(string value)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in value)
+            {
+                if (c == '\\' || c == '{' || c == '}')
+                {
+                    sb.Append('\\').Append(c);
+                }
+                else if (c > 127)
+                {
+                    sb.Append("\\u").Append((short)c).Append('?');
+                }
+                else
+                {
+                    sb.Append(c);
+                }
+            }
+            return sb.ToString();
         }
 
         private void btPDF_Click(object sender, RoutedEventArgs e)
