@@ -746,10 +746,14 @@ namespace Fatture
                 prc.StartInfo.FileName = path;
                 if (bPath == true)
                 {
-                    // /m takes a mailto-style string with subject and body added, and /a attaches
-                    // the PDF path chosen at selection time. Here the body is passed inline,
-                    // unlike the Thunderbird case.
-                    string xArgument = string.Format("/c ipm.note /m \"{0}&subject={1}&body={2}\" /a \"{3}\"", SanitizeArgument(_Mailto), SanitizeArgument(Subject), SanitizeArgument(bodyCompleto), body);
+                    // /m takes a mailto-style string with subject and body added, percent-encoded,
+                    // and /a attaches the PDF path chosen at selection time when that PDF exists.
+                    // Here the body is passed inline, unlike the Thunderbird case.
+                    string xArgument = string.Format("/c ipm.note /m \"{0}&subject={1}&body={2}\"", SanitizeArgument(_Mailto), Uri.EscapeDataString(Subject), Uri.EscapeDataString(bodyCompleto));
+                    if (!string.IsNullOrEmpty(body) && File.Exists(body))
+                    {
+                        xArgument += string.Format(" /a \"{0}\"", body);
+                    }
                     prc.StartInfo.Arguments = xArgument;
                 }
                 prc.Start();
