@@ -271,8 +271,9 @@ namespace Fatture
                     }
                 }
             }
-            // The workbook is closed and both COM objects are released. Otherwise a hidden Excel
-            // instance can stay alive after the read.
+            // The workbook is closed and the sheet, workbook and Excel COM objects are released.
+            // Otherwise a hidden Excel instance can stay alive after the read.
+            Marshal.ReleaseComObject(MySheet);
             MyBook.Close();
             Marshal.ReleaseComObject(MyBook);
             MyApp.Quit();
