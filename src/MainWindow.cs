@@ -414,7 +414,7 @@ namespace Fatture
             }
             if (File.Exists(m_filenewpdf))
             {
-                var result = MessageBox.Show("Il file: " + m_filenew + " esiste già: Sovrascrivere?", "Attenzione", MessageBoxButton.YesNoCancel);
+                var result = MessageBox.Show("Il file: " + m_filenewpdf + " esiste già: Sovrascrivere?", "Attenzione", MessageBoxButton.YesNoCancel);
                 if (result == MessageBoxResult.No)
                 {
                     Process.Start(m_filenewpdf);
