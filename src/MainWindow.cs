@@ -103,7 +103,7 @@ namespace Fatture
             // The path is cut just after the last "\bin", keeping the backslash. For example,
             // "C:\App\bin\Debug\" becomes "C:\App\". If there is no "\bin", the index is -1 + 1 =
             // 0 and m_dir is empty, so all paths become relative to the working directory.
-            m_dir = string.Format("{0}", baseDir.Substring(0, baseDir.LastIndexOf("\\bin") + 1));
+            m_dir = baseDir.Substring(0, baseDir.LastIndexOf("\\bin") + 1);
             this.Form_Load();
         }
 
@@ -115,11 +115,11 @@ namespace Fatture
             // exists unchanged.
             if (!File.Exists(m_dir + "FILES\\"))
             {
-                DirectoryInfo di = Directory.CreateDirectory(m_dir + "FILES\\");
+                Directory.CreateDirectory(m_dir + "FILES\\");
             }
             if (!File.Exists(m_dir + "FATTURE " + Anno + "\\"))
             {
-                DirectoryInfo di = Directory.CreateDirectory(m_dir + "FATTURE " + Anno + "\\");
+                Directory.CreateDirectory(m_dir + "FATTURE " + Anno + "\\");
             }
             m_BodyEmail = m_dir + "FILES\\BODY_EMAIL.txt";
             m_BodyEmailTemp = m_dir + "FILES\\BODY_EMAIL_TEMP.txt";
@@ -148,8 +148,7 @@ namespace Fatture
             if (dlg.ShowDialog() == true)
             {
                 // Multiselect is on, but only the first chosen file is used.
-                string m_file = dlg.FileName.ToString();
-                return m_file;
+                return dlg.FileName;
             }
             return string.Empty;
         }
@@ -304,7 +303,7 @@ namespace Fatture
             // crea anno fatturazione
             if (!File.Exists(m_dir + "FATTURE " + anno + "\\"))
             {
-                DirectoryInfo di = Directory.CreateDirectory(m_dir + "FATTURE " + anno + "\\");
+                Directory.CreateDirectory(m_dir + "FATTURE " + anno + "\\");
             }
             string m_file = m_dir + "FILES\\ModelloFattura" + anno + ".rtf";
             // This name pattern must match the one built in btPDF_Click and
@@ -433,13 +432,12 @@ namespace Fatture
             oDoc = new Word.Document();
             oWord.Visible = false;
             object filepath = m_filenew;
-            object missing = System.Reflection.Missing.Value;
             // The RTF is passed as the template of a new document, so the RTF file itself is never
             // modified. The new document is then saved as PDF.
-            Word._Document aDoc = oWord.Documents.Add(ref filepath, ref missing, ref missing, ref missing);
+            Word._Document aDoc = oWord.Documents.Add(ref filepath, ref oMissing, ref oMissing, ref oMissing);
             object newFileName = m_filenewpdf;
             object fileFormat = Word.WdSaveFormat.wdFormatPDF;
-            aDoc.SaveAs(ref newFileName, ref fileFormat, ref missing, ref missing);
+            aDoc.SaveAs(ref newFileName, ref fileFormat, ref oMissing, ref oMissing);
             // Both documents are closed without saving and Word is quit, so that no hidden Word
             // process is left running after the export.
             aDoc.Close(ref oHidden, ref oMissing, ref oMissing);
@@ -611,7 +609,6 @@ namespace Fatture
                     bPath = false;
                 }
             }
-            string _Mailto = string.Format("{0}", m_Email);
             if (bPath == true)
             {
                 Process prc = new Process();
@@ -625,11 +622,11 @@ namespace Fatture
                     {
                         // message= takes a file path, so the body is read by the mail client from
                         // the temporary file and is not passed inline.
-                        prc.StartInfo.Arguments = string.Format("-compose to=\"{0}\",message=\"{1}\",subject=\"{2}\"", SanitizeArgument(_Mailto), m_BodyEmailTemp, SanitizeArgument(Subject));
+                        prc.StartInfo.Arguments = string.Format("-compose to=\"{0}\",message=\"{1}\",subject=\"{2}\"", SanitizeArgument(m_Email), m_BodyEmailTemp, SanitizeArgument(Subject));
                     }
                     else
                     {
-                        prc.StartInfo.Arguments = string.Format("-compose to=\"{0}\",attachment=\"{1}\",message=\"{2}\",subject=\"{3}\"", SanitizeArgument(_Mailto), m_FileFatturaPdf, m_BodyEmailTemp, SanitizeArgument(Subject));
+                        prc.StartInfo.Arguments = string.Format("-compose to=\"{0}\",attachment=\"{1}\",message=\"{2}\",subject=\"{3}\"", SanitizeArgument(m_Email), m_FileFatturaPdf, m_BodyEmailTemp, SanitizeArgument(Subject));
                     }
                 }
                 prc.Start();
@@ -718,7 +715,6 @@ namespace Fatture
                 }
                 bodyCompleto = text;
             }
-            string _Mailto = string.Format("{0}", m_Email);
 
             bool bPath = true;
 
@@ -739,7 +735,6 @@ namespace Fatture
             {
                 bPath = false;
             }
-            string body = m_FileFatturaPdf;
             if (bPath)
             {
                 Process prc = new Process();
@@ -750,10 +745,10 @@ namespace Fatture
                     // /m takes a mailto-style string with subject and body added, percent-encoded,
                     // and /a attaches the PDF path chosen at selection time when that PDF exists.
                     // Here the body is passed inline, unlike the Thunderbird case.
-                    string xArgument = string.Format("/c ipm.note /m \"{0}&subject={1}&body={2}\"", SanitizeArgument(_Mailto), Uri.EscapeDataString(Subject), Uri.EscapeDataString(bodyCompleto));
-                    if (!string.IsNullOrEmpty(body) && File.Exists(body))
+                    string xArgument = string.Format("/c ipm.note /m \"{0}&subject={1}&body={2}\"", SanitizeArgument(m_Email), Uri.EscapeDataString(Subject), Uri.EscapeDataString(bodyCompleto));
+                    if (!string.IsNullOrEmpty(m_FileFatturaPdf) && File.Exists(m_FileFatturaPdf))
                     {
-                        xArgument += string.Format(" /a \"{0}\"", body);
+                        xArgument += string.Format(" /a \"{0}\"", m_FileFatturaPdf);
                     }
                     prc.StartInfo.Arguments = xArgument;
                 }
