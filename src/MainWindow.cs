@@ -291,7 +291,7 @@ namespace Fatture
                 // cannot be parsed, the click does nothing and shows no message.
                 DateTime d = Convert.ToDateTime(data[indiceNumeroFattura].vet[iData]);
                 anno = d.Year.ToString();
-            } catch (Exception ex)
+            } catch (Exception)
             {
                 return;
             }
@@ -395,7 +395,7 @@ namespace Fatture
                 DateTime d = Convert.ToDateTime(data[indiceNumeroFattura].vet[iData]);
                 anno = d.Year.ToString();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }
@@ -484,7 +484,7 @@ namespace Fatture
                 DateTime d = Convert.ToDateTime(data[indiceNumeroFattura].vet[iData]);
                 anno = d.Year.ToString();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }
