@@ -137,7 +137,7 @@ namespace Fatture
             iEmail = -1;
         }
 
-        public string GetCarrello()
+        public string GetFileFattureDatabase()
         {
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "Xlsx Files (.xlsx)|*.xlsx|Xls Files (.xls)|*.xls|All Files (*.*)|*.*";
@@ -162,7 +162,7 @@ namespace Fatture
             {
                 // This only runs when the database path is empty. It asks the user for a file and
                 // remembers the choice for later loads.
-                m_file = m_FileFattureDatabase = GetCarrello();
+                m_file = m_FileFattureDatabase = GetFileFattureDatabase();
             }
             if (string.IsNullOrEmpty(m_file))
             {
@@ -458,7 +458,7 @@ namespace Fatture
 
         private void btXls_Click(object sender, RoutedEventArgs e)
         {
-            m_FileFattureDatabase = GetCarrello();
+            m_FileFattureDatabase = GetFileFattureDatabase();
             if (File.Exists(m_FileFattureDatabase))
             {
                 Process.Start(m_FileFattureDatabase);
