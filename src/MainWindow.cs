@@ -545,9 +545,9 @@ namespace Fatture
                         text = text.Replace(tag, string.Empty);
                     }
                 }
-                StreamWriter writerr = new StreamWriter(m_BodyEmailTemp, false);
-                writerr.Write(text);
-                writerr.Close();
+                StreamWriter writer = new StreamWriter(m_BodyEmailTemp, false);
+                writer.Write(text);
+                writer.Close();
             }
             // This default subject uses today's date, not the invoice date. It is replaced
             // completely when SOGGETTO_EMAIL.txt exists.
@@ -671,9 +671,9 @@ namespace Fatture
                         text = text.Replace(tag, string.Empty);
                     }
                 }
-                StreamWriter writerr = new StreamWriter(m_BodyEmailTemp, false);
-                writerr.Write(text);
-                writerr.Close();
+                StreamWriter writer = new StreamWriter(m_BodyEmailTemp, false);
+                writer.Write(text);
+                writer.Close();
             }
             string Subject = string.Format("{0} - Fattura del {1}", m_RagioneSocialeFornitore, DateTime.Now.ToShortDateString());
             string bodyCompleto = string.Empty;
